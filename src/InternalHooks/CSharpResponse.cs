@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Zenlavo.Model.Payloads;
 namespace InternalHooks
 {
     public class CSharpResponse

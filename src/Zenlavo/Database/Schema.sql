@@ -1,0 +1,7 @@
+CREATE TABLE [dbo].[Internal_Reports] ([SeqNum] INT NOT NULL PRIMARY KEY, [Name] NVARCHAR(100) NOT NULL, [Sql] NVARCHAR(MAX) NOT NULL, [Active] BIT NOT NULL);
+CREATE TABLE [dbo].[Internal_ReportResults] ([Report] INT, [Customer] INT, [Data] NVARCHAR(MAX));
+CREATE TABLE [dbo].[Store] ([Store] INT NOT NULL PRIMARY KEY, [Address1] NVARCHAR(50) NOT NULL, [Address2] NVARCHAR(50) NOT NULL, [City] NVARCHAR(50) NOT NULL, [State] NVARCHAR(50) NOT NULL, [Telephone] NVARCHAR(50) NOT NULL);
+CREATE TABLE [dbo].[Header] ([Store] INT, [Inv_Date] DATE);
+GO
+CREATE FUNCTION [dbo].[GetStore](@Store INT, @Format INT) RETURNS NVARCHAR(10) AS BEGIN RETURN CAST(@Store AS NVARCHAR(10)) END
+GO
