@@ -56,8 +56,9 @@ namespace SqlServer {
 
         private void CreateFunction(Match function) {
             string[] parameters = Regex.Matches(function.Groups[2].Value, @"@\w+").Select(m => m.Value).ToArray();
+            string expression = "SELECT " + function.Groups[3].Value;
             _db.CreateFunction(function.Groups[1].Value, (object[] args) => {
-                using SqliteCommand cmd = new SqliteCommand("SELECT " + function.Groups[3].Value, _db);
+                using SqliteCommand cmd = new SqliteCommand(expression, _db);
                 for (int i = 0; i < parameters.Length; i++) {
                     cmd.Parameters.AddWithValue(parameters[i], args[i]);
                 }
@@ -107,10 +108,10 @@ namespace SqlServer {
         private void Request(BinaryWriter w, byte type, BinaryReader r) {
             List<(string Name, object Value)> parameters = new List<(string, object)>();
             if (type == 0x01) {
-                parameters.Add(("", Encoding.Unicode.GetString(r.ReadBytes((int)r.BaseStream.Length))));
-            } else {
-                r.ReadBytes(6);
+                Execute(w, Encoding.Unicode.GetString(r.ReadBytes((int)r.BaseStream.Length)), parameters);
+                return;
             }
+            r.ReadBytes(6);
             while (r.BaseStream.Position < r.BaseStream.Length) {
                 string name = Encoding.Unicode.GetString(r.ReadBytes(r.ReadByte() * 2));
                 object value = null;
