@@ -61,7 +61,6 @@ namespace Zenlavo.Core {
                     SqlHelper.AddWithValue(cmd, "@Data", Rc4.Decrypt(_data, Zenlavo.Core.Report.KEY));
                     result = SqlHelper.ExecuteInsert(cmd);
                 }
-                result = true;
             }
             return result;
         }
