@@ -112,10 +112,10 @@ namespace Zenlavo.Core {
                     cmd.CommandText = "SELECT COUNT(*) AS [Count] FROM [dbo].[Internal_ReportResults] WHERE [Customer]=@Customer AND[Report]=@Report";
                     cmd.Parameters.AddWithValue("@Customer", customer);
                     cmd.Parameters.Add(new SqlParameter("@Report", System.Data.SqlDbType.Int));
-                    foreach (KeyValuePair<int, string> kpv in queries) {
-                        cmd.Parameters["@Report"].Value = kpv.Key;
+                    foreach (KeyValuePair<int, string> query in queries) {
+                        cmd.Parameters["@Report"].Value = query.Key;
                         if (SqlHelper.ExecuteScalar<int>(cmd, 0) <= 0) {
-                            reports.Add(new Report(kpv.Key, customer, kpv.Value));
+                            reports.Add(new Report(query.Key, customer, query.Value));
                         }
                     }
 
