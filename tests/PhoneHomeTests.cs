@@ -13,8 +13,8 @@ namespace Zenlavo.Tests {
     using Zenlavo.Database;
     using Zenlavo.Utility;
 
-    public class JobTests {
-        static JobTests() {
+    public class PhoneHomeTests {
+        static PhoneHomeTests() {
             Server server = new Server(0, "Schema.sql", "Sample.sql");
             server.Start();
             DbLogon.ConnectionString = "Server=127.0.0.1," + server.Port + ";User Id=sa;Password=any";
